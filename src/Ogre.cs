@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Minion with no behaviour of its own beyond EnemyMinion.
+/// </summary>
+public class Ogre : EnemyMinion
+{
+
+}
