@@ -29,13 +29,15 @@ public class FloorTile : MonoBehaviour
         mc = GetComponentInParent<MapControl>();
 
         // gc must be found first, because wall placement reads gc.worldScale and gc.currentMap.
-        MakeWalls();
+        // MapControl.Setup has already made them for a map's tiles; a second pass would drop the link
+        // an opened door gave a tile of a room that was hidden.
+        if (directions.Count == 0) MakeWalls();
     }
 
     /// <summary>
     /// Tiles overlapping walls at the start causes issues, but it can't know about neighbors before the tiles are all made in the editor.
     /// </summary>
-    void MakeWalls()
+    public void MakeWalls()
     {
         // Walls, directions and the neighbour cache are cleared first so that calling this again
         // rebuilds from scratch instead of stacking duplicate walls or reusing stale neighbours.

@@ -633,6 +633,15 @@ public class GameControl : MonoBehaviour {
                 overlayMenu.AddGameLogText(selectedModelPiece.modelName + " is affected by " + potion.itemName + ". Combat dice: +2");
                 selectedModelPiece.RemoveItemEffect(potion);
             }
+
+            //give attacker +1 dice for each other zombie around the defender if the attacker follows the mob rule.
+            int mobDice = 0;
+            if (selectedModelPiece is Zombie) mobDice = ((Zombie)selectedModelPiece).MobRuleAttackerExtraDice();
+            if (selectedModelPiece is Mummy) mobDice = ((Mummy)selectedModelPiece).MobRuleAttackerExtraDice();
+            if (mobDice > 0) {
+                diceAttacker += mobDice;
+                overlayMenu.AddGameLogText(selectedModelPiece.modelName + " attacks with the mob. Combat dice: +" + mobDice);
+            }
         }
 
         for (int i = 0; i < diceAttacker; i++) {
@@ -807,6 +816,12 @@ public class GameControl : MonoBehaviour {
             infoPanel.defendingModelInfo.DrawModelInfo(defender);
         }
         overlayMenu.AddGameLogText("Effect on " + defender.modelName + ": " + effect.ToString());
+
+        if (effect == WoundEffects.Wounded || effect == WoundEffects.Crippled) {
+            foreach (TriggerAction action in defender.GetComponents<TriggerAction>()) {
+                action.TriggerHurtAction();
+            }
+        }
     }
 
     public void InitiateShot(ModelPiece defender) {

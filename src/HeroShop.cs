@@ -97,7 +97,7 @@ public AudioClip audioBuyItem;
     }
     public int GetPartyGold()
     {
-        return 989898989;
+        return PlayerPrefs.GetInt("PartyGold");
     }
 
 
@@ -154,6 +154,7 @@ public AudioClip audioBuyItem;
 	
 	public void ShowMenu()
     {
+        gc.gameState = GameState.Setup;
         // Setting -1 makes NextHero land on hero 0; model is still the last hero shown, so it is
         // validated and saved first.
         currentHero = -1;

@@ -49,7 +49,7 @@ public class Item : MonoBehaviour
         {
             gc = FindObjectOfType<GameControl>();
         }
-        if ( gc.gameState == GameState.Overlord )
+        if ( gc.gameState == GameState.OverlordTurn )
         {
             return false;
         }
@@ -240,7 +240,6 @@ public class Item : MonoBehaviour
             {
                 gc.cameraFocus = FindObjectOfType<Elshara>().transform.position;
                 FindObjectOfType<Elshara>().RemovePiece(2.0f);
-                gc.selectedModelPiece = null;
                 return;
             }
         }
@@ -282,13 +281,26 @@ public class Item : MonoBehaviour
 
         if (itemType == ItemType.HolyWater)
         {
+            // With no target given, the target is the adjacent undead that CanBeUsedNow found.
+            foreach (FloorTile f in GetModel().GetTilesAdjacentNormal())
+            {
+                foreach ( ModelPiece oot in f.occupyingModelPieces )
+                {
+                    if ( !targetModel && (oot is SkeletonWarrior || oot is Zombie || oot is Mummy))
+                    {
+                        targetModel = oot;
+                    }
+                }
+            }
             PutEffectOnModel(targetModel);
             gc.overlayMenu.DrawPrompt(GetModel().modelName + " used potion to destroy " + targetModel.modelName + ". Tap to continue.");
+            targetModel.AnimateDeath();
+            targetModel.RemovePiece(2);
         }
 
         if (itemType == ItemType.PotionOfStrength)
         {
-            PutEffectOnModel(targetModel);
+            PutEffectOnModel(GetModel());
             gc.overlayMenu.DrawPrompt(GetModel().modelName + " used potion and next attack will have two extra combat dice. Tap to continue.");
         }
 

@@ -79,6 +79,10 @@ public class ModelPiece : MonoBehaviour {
             currentItems = new List<Item>();
             itemsInEffect = new List<Item>();
             ResetGame();
+            TriggerAction[] triggerActions = GetComponents<TriggerAction>();
+            foreach (TriggerAction action in triggerActions) {
+                action.TriggerCreateAction();
+            }
         }
     }
 
@@ -742,7 +746,7 @@ public class ModelPiece : MonoBehaviour {
                 }
                 LeanTween.move(gameObject, vector, 0.5f).setDelay(0.5f * i);
                 //open doors and fire trigger points on this tile
-                if (modelPieceType == ModelPieceType.heroes) {
+                if (modelPieceType == ModelPieceType.hero) {
                     foreach (ModelPiece model in path[i].occupyingModelPieces) {
                         if (model is AutoOpeningDoor) {
                             AutoOpeningDoor door = (AutoOpeningDoor)model;
@@ -865,7 +869,7 @@ public class ModelPiece : MonoBehaviour {
 
     public bool CanShoot(ModelPiece targetModel) {
         // Doors and chests cannot be shot.
-        if ((targetModel.modelPieceType == ModelPieceType.furniture && targetModel.GetComponent<Door>()) || (targetModel.GetComponent<Chest>())) return false;
+        if ((targetModel.modelPieceType == ModelPieceType.furniture && targetModel.GetComponent<AutoOpeningDoor>()) || (targetModel.GetComponent<Chest>())) return false;
         if (!CanShootThisTurn()) return false;
         // A crossbow cannot shoot an adjacent piece unless a spear or hand axe is also held.
         if ((!GetItemOfType(ItemType.Spear) && !GetItemOfType(ItemType.HandAxe)) && GetItemOfType(ItemType.Crossbow) && targetModel.StandingOnListOfTiles(GetTilesAdjacentNormal())) return false; //can't shoot at people adjacent with crossbow
@@ -918,7 +922,7 @@ public class ModelPiece : MonoBehaviour {
                 FloorTile floorTile = hit.collider.gameObject.GetComponent<FloorTile>();
                 foreach (ModelPiece model in floorTile.occupyingModelPieces) {
                     if (model != this && !model.currentTiles.Contains(targetTile)) {
-                        if (model.modelPieceType == ModelPieceType.heroes || model.modelPieceType == ModelPieceType.enemy) {
+                        if (model.modelPieceType == ModelPieceType.hero || model.modelPieceType == ModelPieceType.enemy) {
                             Debug.Log("LOS Hit model " + model.modelName + " when aiming at tile " + targetTile.name);
                             return ShootingLOSType.Blocked;
                         } else if (model.modelPieceType == ModelPieceType.furniture) {

@@ -352,12 +352,12 @@ public class OverlayMenu : MonoBehaviour
     public void DrawPrompt(string promptString)
     {
         // The text changes after 0.7s, when the panel reaches its lowered point, so the new text
-        // appears as it rises again. During exploration on the hero turn, the map objective is
+        // appears as it rises again. While a hero waits for orders, the map objective is
         // appended.
         LeanTween.delayedCall(0.7f, () =>
             {
                     promptText.text = promptString;
-                    if (gc.gameState == GameState.HeroTurn && gc.gameStage == GameStage.Exploring)
+                    if (gc.gameState == GameState.HeroTurn && gc.gameStage == GameStage.WaitingOrder)
                     {
                         promptText.text += "\n\n" + gc.currentMap.mapObjectivePrompt;
                     }

@@ -46,7 +46,7 @@ public class Spell : MonoBehaviour
     {
         if (lineOfSightRequired == true)
         {
-            if (GetModel().GetLineOfSightToTile(tile) == LineOfSight.Blocked)
+            if (GetModel().GetLineOfSightToTile(tile) == ShootingLOSType.Blocked)
             {
                 return false;
             }

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Chest furniture. It cannot be shot.
+/// </summary>
+public class Chest : ModelPiece
+{
+}
