@@ -223,6 +223,14 @@ public static class Commands
             }
         }
 
+        Camera cam = Camera.main;
+        if (cam)
+        {
+            Vector3 p = cam.transform.position;
+            sb.Append("camera: ").Append(p.x.ToString("0.##", Inv)).Append(',').Append(p.y.ToString("0.##", Inv)).Append(',').Append(p.z.ToString("0.##", Inv))
+                .Append(" size ").Append(cam.orthographicSize.ToString("0.##", Inv)).Append('\n');
+        }
+
         foreach (var label in GUI.labels)
         {
             sb.Append("gui: ").Append(label.text).Append('\n');

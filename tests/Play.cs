@@ -1,0 +1,54 @@
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// Starts the host's scene for a test as the host does: a fresh scene, its own PlayerPrefs file
+/// and seeded dice, then drives it with the host's commands.
+/// </summary>
+static class Play
+{
+    public static GameControl gc;
+
+    /// <summary>The main menu after the first frame; prefs are lines of key=value to start with.</summary>
+    public static GameControl Start(int seed = 1, params string[] prefs)
+    {
+        Frames.Reset();
+        string file = Path.Combine(Path.GetTempPath(), "game-tests-prefs.txt");
+        File.WriteAllLines(file, prefs);
+        PlayerPrefs.filePath = file;
+        Random.InitState(seed);
+        gc = Scene.Build();
+        Commands.Wait(Frames.FrameTime);
+        Commands.TakeOutput();
+        return gc;
+    }
+
+    /// <summary>Chooses the level and pages through its story to the first hero's turn.</summary>
+    public static GameControl StartLevel(int level, int seed = 1, params string[] prefs)
+    {
+        Start(seed, prefs);
+        Commands.Click("LevelSelectMenu.ShowMenu");
+        Commands.Click("LevelSelectMenu.SelectLevel", level.ToString());
+        for (int i = 0; i < 10 && gc.gameState == GameState.NarrativeMenu; i++)
+        {
+            Commands.Click("NarrativeMenu.NextButton");
+        }
+        Commands.Wait(2);
+        return gc;
+    }
+
+    /// <summary>The piece of that name on the board.</summary>
+    public static ModelPiece Piece(string name)
+    {
+        foreach (ModelPiece m in Object.FindObjectsOfType<ModelPiece>())
+        {
+            if (m.modelName == name) return m;
+        }
+        return null;
+    }
+
+    public static string Log()
+    {
+        return gc.overlayMenu.gameLogText.text;
+    }
+}
