@@ -271,6 +271,7 @@ public static class Commands
         if (!gc)
         {
             gc = Object.FindObjectOfType<GameControl>();
+            output.Clear();
             lastLog = LogText();
             lastPrompt = PromptText();
         }

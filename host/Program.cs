@@ -7,7 +7,7 @@ using UnityEngine;
 /// standard input one a line and prints what each brings (see Commands). Options: --seed N for
 /// repeatable dice, --prefs FILE for the PlayerPrefs file.
 /// </summary>
-public static class Program
+internal static class Program
 {
     public static int Main(string[] args)
     {

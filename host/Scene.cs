@@ -37,16 +37,14 @@ public static class Scene
         Camera cam = camGO.AddComponent<Camera>();
         cam.orthographic = true;
         cam.orthographicSize = 5f;
-        camGO.transform.position = new Vector3(0, 20, 0);
+        camGO.transform.position = new Vector3(0, 10, 0);
         camGO.transform.rotation = Quaternion.Euler(90, 0, 0);
         CameraControl camControl = camGO.AddComponent<CameraControl>();
         camControl.gc = gc;
-        camControl.positionOffset = new Vector3(0, 20, 0);
+        camControl.positionOffset = new Vector3(0, 10, 0);
         camControl.angleOffset = new Vector3(90, 0, 0);
-        camControl.minY = 10;
-        camControl.maxY = 30;
         GameObject menuView = Root("MenuView");
-        menuView.transform.position = new Vector3(0, 25, 0);
+        menuView.transform.position = new Vector3(0, 12, 0);
         menuView.transform.rotation = Quaternion.Euler(90, 0, 0);
         camControl.menuView = menuView.transform;
 

@@ -626,8 +626,9 @@ public class GameControl : MonoBehaviour {
                 selectedModelPiece.RemoveSpellEffect(courage);
             }
 
-            //give attacker +2 dice if potion of strength used.
+            //give attacker +2 dice if potion of strength or battle potion used.
             Item potion = selectedModelPiece.GetItemEffectType(ItemType.PotionOfStrength);
+            if (!potion) potion = selectedModelPiece.GetItemEffectType(ItemType.BattlePotion);
             if (potion) {
                 diceAttacker += 2;
                 overlayMenu.AddGameLogText(selectedModelPiece.modelName + " is affected by " + potion.itemName + ". Combat dice: +2");

@@ -155,8 +155,8 @@ public AudioClip audioBuyItem;
 	public void ShowMenu()
     {
         gc.gameState = GameState.Setup;
-        // Setting -1 makes NextHero land on hero 0; model is still the last hero shown, so it is
-        // validated and saved first.
+        // Setting -1 makes NextHero land on hero 0; a hero still shown (none once HideMenu has
+        // closed the shop) is validated and saved first.
         currentHero = -1;
         NextHero();
         model.transform.parent.gameObject.SetActive(true);
@@ -213,6 +213,7 @@ public void ShowWarningText(string text)
 			    SaveFinalSettings(model);
 			    model.gameObject.SetActive(false);
 			    model.transform.parent.gameObject.SetActive(false);
+			    model = null;
 		    }
 		    LeanTween.alphaCanvas(gameObject.GetComponent<CanvasGroup>(), 0, 0.7f).setEase(LeanTweenType.easeInOutSine).setOnComplete(()=>
 		    {

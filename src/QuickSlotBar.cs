@@ -128,7 +128,7 @@ public class QuickSlotBar : MonoBehaviour
             }
             if (quickSlotBarItems[slotNumber] is Item)
             {
-                ((Item)quickSlotBarItems[slotNumber]).UseItem();
+                gc.UseItem((Item)quickSlotBarItems[slotNumber]);
             }
         }
     }

@@ -58,6 +58,8 @@ public class TriggerAction : MonoBehaviour
 
 	void DoAction()
 	{
+		// Create actions fire from the piece's own Start, which may run before this Start.
+		if (!gc) gc = FindObjectOfType<GameControl>();
 		// Every target room is revealed before any doors are forced open.
 		if (actionType == actionType.RevealRoom)
 		{

@@ -13,7 +13,7 @@ static class Play
     public static GameControl Start(int seed = 1, params string[] prefs)
     {
         Frames.Reset();
-        string file = Path.Combine(Path.GetTempPath(), "game-tests-prefs.txt");
+        string file = Path.Combine(Path.GetTempPath(), "game-tests-prefs-" + System.Environment.ProcessId + ".txt");
         File.WriteAllLines(file, prefs);
         PlayerPrefs.filePath = file;
         Random.InitState(seed);
@@ -29,7 +29,7 @@ static class Play
         Start(seed, prefs);
         Commands.Click("LevelSelectMenu.ShowMenu");
         Commands.Click("LevelSelectMenu.SelectLevel", level.ToString());
-        for (int i = 0; i < 10 && gc.gameState == GameState.NarrativeMenu; i++)
+        for (int i = 0; i < 10 && gc.narrativeMenu.gameObject.activeSelf; i++)
         {
             Commands.Click("NarrativeMenu.NextButton");
         }
