@@ -120,7 +120,7 @@ public class QuickSlotBar : MonoBehaviour
             Debug.Log("quick slot tapped: " + slotNumber);
             if (quickSlotBarItems[slotNumber] is Feat)
             {
-                ((Feat)quickSlotBarItems[slotNumber]).ActivateFeat();
+                gc.ActivateFeat((Feat)quickSlotBarItems[slotNumber]);
             }
             if (quickSlotBarItems[slotNumber] is Spell)
             {

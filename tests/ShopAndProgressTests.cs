@@ -111,7 +111,7 @@ public class ShopAndProgressTests
         Commands.Click("QuickSlotBar.QuickSlotTap", "0"); // the Dwarf searches the hall
         Commands.Wait(1);
         Commands.Click("TreasureMenu.HideMenu");
-        EndTurns(3);
+        EndTurns(4); // the search, then the Dwarf's, Elf's and Wizard's turns
         WaitFor(() => gc.gameState == GameState.HeroTurn && !gc.disableInteractions); // after the villain's turn
         Move(1, 3);
         Commands.Click("TutorialMenu.HideMenu");
@@ -147,8 +147,7 @@ public class ShopAndProgressTests
     [Fact]
     public void AnAvalancheOnAHeroLosesTheQuest()
     {
-        GameControl gc = Play.Start(1, "UnlockedLevel=1");
-        ChooseLevel(gc, 1);
+        GameControl gc = Play.StartLevel(1, 1, "UnlockedLevel=1");
         EndTurns(2);
         // the Elf goes round the pit trap, opens the Hall Door and steps in
         Move(1, 1);
@@ -176,8 +175,7 @@ public class ShopAndProgressTests
     {
         // the Crypt: CrippleOnlyOne. Each hero is one wound from crippled; the villain's turn
         // cripples one.
-        GameControl gc = Play.Start(1, "UnlockedLevel=1");
-        ChooseLevel(gc, 1);
+        GameControl gc = Play.StartLevel(1, 1, "UnlockedLevel=1");
         foreach (Hero hero in gc.heroes)
         {
             hero.woundCounters = hero.hitPoints - 1;
@@ -192,8 +190,7 @@ public class ShopAndProgressTests
 
         // the Outpost: CrippleAll. With the others crippled, the Knight's search (seed 10) finds a
         // poison needle.
-        gc = Play.Start(10);
-        ChooseLevel(gc, 0);
+        gc = Play.StartLevel(0, 10);
         foreach (Hero hero in gc.heroes)
         {
             hero.woundCounters = hero.hitPoints - (hero.modelName == "Knight" ? 1 : 0);

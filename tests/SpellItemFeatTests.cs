@@ -423,14 +423,18 @@ public class SpellItemFeatTests
         Assert.Equal(new[] { "Search for Treasure", "Search for Traps and Doors", "Focus", "Fire of Wrath", "Courage",
             "Rock Skin", "Heal Body", "Swift Wind", "Energy Crystal (1)" }, Slots());
 
-        Commands.Click("QuickSlotBar.QuickSlotTap", "7");
+        Commands.Click("QuickSlotBar.QuickSlotTap", "2");
+        Assert.Equal(GameStage.CombatOver, gc.gameStage);
+        Assert.True(Play.Piece("Wizard").IsAffectedByFeat(FeatType.Focus));
+        Confirm();
+        Commands.Click("QuickSlotBar.QuickSlotTap", "9");
         Assert.Equal(GameStage.Casting, gc.gameStage);
         Commands.Tap(1, 1);
         Assert.True(Play.Piece("Knight").IsAffectedBySpell(SpellType.SwiftWind));
         Assert.Empty(Slots());
         Confirm();
         Assert.DoesNotContain("Swift Wind", Slots());
-        Assert.Equal(8, Slots().Length);
+        Assert.Equal(7, Slots().Length);
     }
 
     // helpers
