@@ -1,3 +1,4 @@
+// The host's input: turns typed commands into taps, button presses, drags, pinches and frames.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

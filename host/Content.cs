@@ -1,3 +1,4 @@
+// The host's prefabs: the game pieces and cards that Unity would load from prefabs, with blank placeholder art.
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,3 +1,4 @@
+// The host's maps: the two levels that Unity would load from map prefabs, built in code.
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,3 +1,4 @@
+// The host: starts the game outside Unity (Unity's part, not the game's code): options, then typed commands.
 using System;
 using System.Globalization;
 using UnityEngine;

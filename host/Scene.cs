@@ -1,3 +1,4 @@
+// The host's scene: builds in code what Unity would load from the scene, with blank placeholder art.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;

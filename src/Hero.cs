@@ -73,7 +73,6 @@ public class Hero : ModelPiece
     {
         if (IsAffectedByFeat(FeatType.Camouflage))
         {
-            gc.overlayMenu.AddGameLogText(modelName + " is camouflaged and takes no wound.");
             return WoundEffects.Nothing;
         }
 
