@@ -21,8 +21,8 @@ public class BoardTests
 
         Commands.Tap(0, 3);
         Assert.True(At(knight, 1, 1));
-        Assert.True(Tile(1, 2).pathHighlight && Tile(1, 3).pathHighlight && Tile(0, 3).pathHighlight);
-        Assert.False(Tile(0, 1).pathHighlight);
+        Assert.True(Play.Tile(1, 2).pathHighlight && Play.Tile(1, 3).pathHighlight && Play.Tile(0, 3).pathHighlight);
+        Assert.False(Play.Tile(0, 1).pathHighlight);
 
         Commands.Tap(0, 3);
         Commands.Wait(2.5f);
@@ -47,7 +47,7 @@ public class BoardTests
         Assert.True(At(knight, 1, 4));
         Assert.Equal(0, knight.facingDirection);
         // the open door leads back as well
-        Assert.Single(knight.GetShortestPathToTile(Tile(1, 3)));
+        Assert.Single(knight.GetShortestPathToTile(Play.Tile(1, 3)));
     }
 
     [Fact]
@@ -116,7 +116,7 @@ public class BoardTests
         Commands.Wait(10);
 
         Assert.Contains("Effect on Orc: Destroyed", Play.Log());
-        Assert.Empty(Tile(3, 5).occupyingModelPieces);
+        Assert.Empty(Play.Tile(3, 5).occupyingModelPieces);
         Assert.Equal(GameStage.WaitingOrder, gc.gameStage);
         Assert.False(knight.CanFight());
     }
@@ -134,8 +134,8 @@ public class BoardTests
 
         Commands.Click("GameControl.ShootSelected");
         Assert.Equal(GameStage.Shooting, gc.gameStage);
-        Assert.True(Tile(4, 4).castingHighlight && Tile(4, 1).castingHighlight);
-        Assert.False(Tile(5, 1).castingHighlight); // behind the wall
+        Assert.True(Play.Tile(4, 4).castingHighlight && Play.Tile(4, 1).castingHighlight);
+        Assert.False(Play.Tile(5, 1).castingHighlight); // behind the wall
 
         Commands.Tap(2, 4); // the Hall Door cannot be shot
         Assert.DoesNotContain("Shooting At", Play.Log());
@@ -192,11 +192,11 @@ public class BoardTests
         // Platemail costs four of the Knight's seven moves; walls, furniture and heroes block
         Assert.Equal(3, knight.GetRemainingMovesThisTurn());
         AssertTiles(knight.GetListOfValidMoveTiles(), (0, 1), (1, 2), (0, 0), (0, 2), (1, 3), (2, 2), (0, 3), (2, 3), (3, 2));
-        Assert.Equal(3, knight.GetShortestPathToTile(Tile(3, 2)).Count);
-        Assert.Null(knight.GetShortestPathToTile(Tile(3, 3)));
-        Assert.Null(knight.GetShortestPathToTile(Tile(2, 1)));
-        Assert.Null(knight.GetShortestPathToTile(Tile(3, 1)));
-        Assert.Null(knight.GetShortestPathToTile(Tile(1, 4)));
+        Assert.Equal(3, knight.GetShortestPathToTile(Play.Tile(3, 2)).Count);
+        Assert.Null(knight.GetShortestPathToTile(Play.Tile(3, 3)));
+        Assert.Null(knight.GetShortestPathToTile(Play.Tile(2, 1)));
+        Assert.Null(knight.GetShortestPathToTile(Play.Tile(3, 1)));
+        Assert.Null(knight.GetShortestPathToTile(Play.Tile(1, 4)));
         // a royal chest costs four more
         Treasure chestCard = gc.treasureMenu.treasureCards.First(t => t.item && t.item.GetComponent<Item>().itemType == ItemType.RoyalTreasureChest);
         knight.AddItemToInventory(chestCard.item);
@@ -221,12 +221,12 @@ public class BoardTests
         Assert.Equal("A giant!", gc.currentMap.mapObjectivePrompt);
         giant.ResetTurn();
 
-        Assert.Equal(Tile(0, 3), giant.currentTiles[0]);
+        Assert.Equal(Play.Tile(0, 3), giant.currentTiles[0]);
         Assert.Equal(4, giant.currentTiles.Count);
         // one step east fits; the next would need the rack's tile, south the heroes'
         AssertTiles(giant.GetListOfValidMoveTiles(), (1, 3));
-        Assert.Equal(new[] { Tile(1, 3) }, giant.GetShortestPathToTile(Tile(2, 2)));
-        Assert.Null(giant.GetShortestPathToTile(Tile(3, 2)));
+        Assert.Equal(new[] { Play.Tile(1, 3) }, giant.GetShortestPathToTile(Play.Tile(2, 2)));
+        Assert.Null(giant.GetShortestPathToTile(Play.Tile(3, 2)));
     }
 
     [Fact]
@@ -235,13 +235,13 @@ public class BoardTests
         GameControl gc = Play.StartLevel(1, 1, "UnlockedLevel=1");
         ModelPiece knight = gc.heroes[0], archer = Play.Piece("Skeleton Archer");
 
-        Assert.Equal(ShootingLOSType.Clear, archer.GetLineOfSightToTile(Tile(0, 4)));
-        Assert.Equal(ShootingLOSType.Furniture, archer.GetLineOfSightToTile(Tile(4, 0))); // the table
-        Assert.Equal(ShootingLOSType.Blocked, knight.GetLineOfSightToTile(Tile(0, 4))); // the bookcase
-        Assert.Equal(ShootingLOSType.Blocked, knight.GetLineOfSightToTile(Tile(4, 0))); // the Dwarf
-        Assert.Equal(ShootingLOSType.Blocked, Play.Piece("Elshara").GetLineOfSightToTile(Tile(4, 1))); // a wall
+        Assert.Equal(ShootingLOSType.Clear, archer.GetLineOfSightToTile(Play.Tile(0, 4)));
+        Assert.Equal(ShootingLOSType.Furniture, archer.GetLineOfSightToTile(Play.Tile(4, 0))); // the table
+        Assert.Equal(ShootingLOSType.Blocked, knight.GetLineOfSightToTile(Play.Tile(0, 4))); // the bookcase
+        Assert.Equal(ShootingLOSType.Blocked, knight.GetLineOfSightToTile(Play.Tile(4, 0))); // the Dwarf
+        Assert.Equal(ShootingLOSType.Blocked, Play.Piece("Elshara").GetLineOfSightToTile(Play.Tile(4, 1))); // a wall
         // the Knight's short range ends at 4.5 tiles
-        Assert.DoesNotContain(Tile(4, 4), knight.GetTilesInShootingRange());
+        Assert.DoesNotContain(Play.Tile(4, 4), knight.GetTilesInShootingRange());
         Assert.False(knight.CanShoot(archer));
 
         // a crossbow cannot shoot the Knight once he stands beside it
@@ -269,9 +269,9 @@ public class BoardTests
         Assert.False(knight.CanFight(rack, true));
         Assert.False(orc.CanFight(knight, true)); // it has only just woken
         Assert.Equal(orc, orc.currentTiles[0].GetDefenderOnThisTile(knight));
-        Assert.Equal(knight, Tile(1, 3).GetDefenderOnThisTile(orc));
-        Assert.Null(Tile(3, 3).GetDefenderOnThisTile(knight));
-        Assert.Null(Tile(1, 3).GetDefenderOnThisTile(gc.heroes[1]));
+        Assert.Equal(knight, Play.Tile(1, 3).GetDefenderOnThisTile(orc));
+        Assert.Null(Play.Tile(3, 3).GetDefenderOnThisTile(knight));
+        Assert.Null(Play.Tile(1, 3).GetDefenderOnThisTile(gc.heroes[1]));
     }
 
     [Fact]
@@ -312,7 +312,7 @@ public class BoardTests
         gc.ProcessCombatEffect(ogre.AddWounds(1), ogre);
         Assert.StartsWith("The wounded Ogre bellows", gc.currentMap.mapObjectivePrompt);
         Assert.Equal(WoundEffects.Destroyed, ogre.AddWounds(2));
-        Assert.Empty(Tile(2, 11).occupyingModelPieces);
+        Assert.Empty(Play.Tile(2, 11).occupyingModelPieces);
         // Zombie and Mummy only by three hits at once
         foreach (string name in new[] { "Zombie", "Mummy" })
         {
@@ -325,7 +325,7 @@ public class BoardTests
         Assert.Equal(WoundEffects.Boned, Play.Piece("Skeleton Warrior").AddWounds(2));
         Assert.Equal(WoundEffects.Destroyed, Play.Piece("Skeleton Archer").AddWounds(3));
         Commands.Wait(Frames.FrameTime);
-        Assert.IsType<PileOfBonesToken>(Tile(3, 8).occupyingModelPieces.Single());
+        Assert.IsType<PileOfBonesToken>(Play.Tile(3, 8).occupyingModelPieces.Single());
         // the troll's wounds add up, less a hit on each regeneration roll of 5 or 6
         ModelPiece troll = Play.Piece("Zombie Troll");
         int wounds = 0, healed = 0;
@@ -368,19 +368,14 @@ public class BoardTests
 
     // ---------------------------------------------------------------- helpers
 
-    static FloorTile Tile(int x, int z)
-    {
-        return Play.gc.currentMap.allFloorTiles.First(t => Mathf.RoundToInt(t.transform.position.x) == x && Mathf.RoundToInt(t.transform.position.z) == z);
-    }
-
     static bool At(ModelPiece piece, int x, int z)
     {
-        return piece.currentTiles[0] == Tile(x, z) && Vector3.Distance(piece.transform.position, Tile(x, z).transform.position) < 0.01f;
+        return piece.currentTiles[0] == Play.Tile(x, z) && Vector3.Distance(piece.transform.position, Play.Tile(x, z).transform.position) < 0.01f;
     }
 
     static void AssertTiles(List<FloorTile> tiles, params (int x, int z)[] expected)
     {
-        Assert.Equal(expected.Select(e => Tile(e.x, e.z)).OrderBy(t => t.name), tiles.OrderBy(t => t.name));
+        Assert.Equal(expected.Select(e => Play.Tile(e.x, e.z)).OrderBy(t => t.name), tiles.OrderBy(t => t.name));
     }
 
     /// <summary>Ends the turns of that many heroes by tapping the prompt.</summary>

@@ -27,6 +27,13 @@ static class Play
     public static GameControl StartLevel(int level, int seed = 1, params string[] prefs)
     {
         Start(seed, prefs);
+        ChooseLevel(level);
+        return gc;
+    }
+
+    /// <summary>From the menu: chooses the level and pages through its story to the first hero's turn.</summary>
+    public static void ChooseLevel(int level)
+    {
         Commands.Click("LevelSelectMenu.ShowMenu");
         Commands.Click("LevelSelectMenu.SelectLevel", level.ToString());
         for (int i = 0; i < 10 && gc.narrativeMenu.gameObject.activeSelf; i++)
@@ -34,7 +41,13 @@ static class Play
             Commands.Click("NarrativeMenu.NextButton");
         }
         Commands.Wait(2);
-        return gc;
+    }
+
+    /// <summary>The tile at map square x, z wherever the game world is placed and scaled.</summary>
+    public static FloorTile Tile(int x, int z)
+    {
+        Vector3 at = gc.gameWorld.position + gc.gameWorld.rotation * new Vector3(x, 0, z) * gc.worldScale;
+        return gc.currentMap.allFloorTiles.Find(t => Vector3.Distance(t.transform.position, at) < 0.1f * gc.worldScale);
     }
 
     /// <summary>The piece of that name on the board.</summary>

@@ -68,7 +68,7 @@ public class ScreensTests
         Assert.False(gc.tutorialMenu.gameObject.activeSelf);
 
         // the Loose Flagstone shows its card when the Knight walks over it
-        PlayLevel0(gc);
+        Play.ChooseLevel(0);
         Commands.Tap(1, 3);
         Commands.Tap(1, 3);
         Commands.Wait(2);
@@ -104,10 +104,10 @@ public class ScreensTests
         Assert.Equal(0f, Quaternion.Angle(Quaternion.Euler(0, 180, 0), gc.gameWorld.rotation), 2);
 
         // play at that scale: a two-square move, a door and a trigger on the shrunk, turned board
-        PlayLevel0(gc);
+        Play.ChooseLevel(0);
         ParticleSystem selected = gc.selectedCharEffect.GetComponent<ParticleSystem>();
         Assert.Equal(0.05f, selected.main.startSizeMultiplier, 6);
-        FloorTile door = Tile(gc, 1, 3);
+        FloorTile door = Play.Tile(1, 3);
         Commands.Tap(door.transform.position.x, door.transform.position.z);
         Commands.Tap(door.transform.position.x, door.transform.position.z);
         Commands.Wait(2);
@@ -145,7 +145,7 @@ public class ScreensTests
         Assert.True(Vector3.Distance(control.menuView.position, cam.transform.position) < 0.01f);
 
         // while the Knight walks, the camera follows him
-        PlayLevel0(gc);
+        Play.ChooseLevel(0);
         ModelPiece knight = Play.Piece("Knight");
         Commands.Tap(1, 3);
         Commands.Tap(1, 3);
@@ -184,24 +184,5 @@ public class ScreensTests
         Assert.Equal(5f, cam.orthographicSize);
         Commands.Pinch(50, 1000);
         Assert.Equal(2f, cam.orthographicSize);
-    }
-
-    /// <summary>Chooses level 0 from the main menu and pages its story to the first hero's turn.</summary>
-    static void PlayLevel0(GameControl gc)
-    {
-        Commands.Click("LevelSelectMenu.ShowMenu");
-        Commands.Click("LevelSelectMenu.SelectLevel", "0");
-        for (int i = 0; i < 10 && gc.narrativeMenu.gameObject.activeSelf; i++)
-        {
-            Commands.Click("NarrativeMenu.NextButton");
-        }
-        Commands.Wait(2);
-    }
-
-    /// <summary>The tile at map square x, z wherever the game world is placed and scaled.</summary>
-    static FloorTile Tile(GameControl gc, int x, int z)
-    {
-        Vector3 at = gc.gameWorld.position + gc.gameWorld.rotation * new Vector3(x, 0, z) * gc.worldScale;
-        return gc.currentMap.allFloorTiles.Find(t => Vector3.Distance(t.transform.position, at) < 0.1f * gc.worldScale);
     }
 }

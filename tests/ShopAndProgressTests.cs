@@ -45,7 +45,7 @@ public class ShopAndProgressTests
         Assert.Equal(1, PlayerPrefs.GetInt("ElfFire"));
         Assert.Equal(0, PlayerPrefs.GetInt("ElfWater"));
 
-        ChooseLevel(gc, 0);
+        Play.ChooseLevel(0);
         Assert.Contains(Play.Piece("Knight").currentItems, i => i.itemType == ItemType.Platemail);
         ModelPiece elf = Play.Piece("Elf");
         Assert.Equal(3, elf.spellList.Count);
@@ -104,7 +104,7 @@ public class ShopAndProgressTests
         Commands.Click("LevelSelectMenu.ShowMenu");
         Commands.Click("LevelSelectMenu.SelectLevel", "1");
         Assert.Null(gc.currentMap); // locked
-        ChooseLevel(gc, 0);
+        Play.ChooseLevel(0);
 
         Commands.Click("GameControl.ConfirmFightOrEnd"); // the Knight waits
         Commands.Wait(1);
@@ -138,7 +138,7 @@ public class ShopAndProgressTests
         Assert.Contains("Quest reward: 100 Gold", won);
 
         Commands.Click("GameControl.ShowMainMenu");
-        ChooseLevel(gc, 1);
+        Play.ChooseLevel(1);
         Assert.Equal(GameState.HeroTurn, gc.gameState);
         Assert.Equal("The Crypt of Elshara", gc.currentMap.mapName);
         Assert.DoesNotContain(Play.Piece("Knight").currentItems, i => i.itemType == ItemType.Spear);
@@ -208,18 +208,6 @@ public class ShopAndProgressTests
         Commands.Click("LevelSelectMenu.ShowMenu");
         Commands.Click("LevelSelectMenu.SelectLevel", "1");
         Assert.Equal(0, gc.currentMapInt);
-    }
-
-    static void ChooseLevel(GameControl gc, int level)
-    {
-        Commands.Click("LevelSelectMenu.ShowMenu");
-        Commands.Click("LevelSelectMenu.SelectLevel", level.ToString());
-        // the first page shows at once; the last click starts play
-        for (int i = 0; i < gc.currentMap.storyIntro.Count; i++)
-        {
-            Commands.Click("NarrativeMenu.NextButton");
-        }
-        Commands.Wait(2);
     }
 
     static void Move(int x, int z, float wait = 2)

@@ -25,8 +25,8 @@ public class SpellItemFeatTests
         int courage = System.Array.FindIndex(panels, p => p.spell.spellType == SpellType.Courage) + 1;
         Commands.Click("SpellPanel#" + courage + ".CastSpell");
         Assert.Equal(GameStage.Casting, gc.gameStage);
-        Assert.NotNull(Tile(2, 0).castingHighlight);
-        Assert.Null(Tile(0, 0).castingHighlight);
+        Assert.NotNull(Play.Tile(2, 0).castingHighlight);
+        Assert.Null(Play.Tile(0, 0).castingHighlight);
 
         // the Knight is out of sight behind the Elf and the Dwarf: the tap is refused
         Commands.Tap(0, 0);
@@ -111,7 +111,7 @@ public class SpellItemFeatTests
         Commands.Wait(40);
 
         Assert.Equal(15, knight.GetRemainingMovesThisTurn());
-        Assert.Contains(Tile(1, 0), elf.GetListOfValidMoveTiles());
+        Assert.Contains(Play.Tile(1, 0), elf.GetListOfValidMoveTiles());
         Assert.Equal(0, SpellOf(wizard, SpellType.BallOfFlame).roundsToCooldown);
         EndTurns(1);
         Assert.Matches(@"Dwarf is sleeping\. Die Rolls:( [1-6]){3}\. (Now awake|Still asleep)\.", Play.Log());
@@ -382,7 +382,7 @@ public class SpellItemFeatTests
         // the Elf steps through the found door into Elshara's sanctum
         Move(4, 1);
         Assert.Null(Play.Piece("Secret Door"));
-        Assert.Contains(Tile(5, 1), Play.Piece("Elf").GetListOfValidMoveTiles());
+        Assert.Contains(Play.Tile(5, 1), Play.Piece("Elf").GetListOfValidMoveTiles());
     }
 
     [Fact]
@@ -514,10 +514,5 @@ public class SpellItemFeatTests
     {
         return Play.gc.overlayMenu.quickSlotBar.GetComponentsInChildren<UnityEngine.UI.Image>()
             .Select(i => i.sprite.name).Where(n => n != "EmptySlot").ToArray();
-    }
-
-    static FloorTile Tile(int x, int z)
-    {
-        return Play.gc.currentMap.allFloorTiles.First(t => t.transform.position.x == x && t.transform.position.z == z);
     }
 }

@@ -271,7 +271,7 @@ public class TurnTests
         {
             t.occupyingModelPieces.Remove(piece);
         }
-        FloorTile tile = Play.gc.currentMap.allFloorTiles.Find(t => Vector3.Distance(t.transform.position, new Vector3(x, 0, z)) < 0.1f);
+        FloorTile tile = Play.Tile(x, z);
         piece.currentTiles.Clear();
         piece.currentTiles.Add(tile);
         tile.occupyingModelPieces.Add(piece);
