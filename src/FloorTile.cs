@@ -197,8 +197,8 @@ public class FloorTile : MonoBehaviour
 
     public FloorTile GetTileInDirection(int facingDirection)
     {
-        // A single add or subtract only normalises angles within one turn of the range, so -90
-        // becomes 270 and 450 becomes 90, but 720 stays at 360 and is never matched.
+        // Facings are kept within 0..359, so one add or subtract brings a facing plus or minus an
+        // offset back into range (-90 becomes 270, 450 becomes 90).
         if (facingDirection < 0)
         {
             facingDirection += 360;

@@ -350,7 +350,7 @@ public class ModelPiece : MonoBehaviour {
     }
 
     public void ChangeFacingDirection(int newDirection) {
-        facingDirection = newDirection;
+        facingDirection = (newDirection % 360 + 360) % 360;
         // A rotation still running is cancelled so that two rotations cannot fight each other.
         if (LeanTween.isTweening(rotationTween)) {
             LeanTween.cancel(rotationTween);
@@ -1288,7 +1288,7 @@ public class ModelPiece : MonoBehaviour {
 
     public int GetHighestDefenceDice() {
         //highest
-        int defenceAmount = 2;
+        int defenceAmount = defenceDice;
         Item item = GetItemOfType(ItemType.Platemail);
         if (item && !item.CanBeUsedAsWeaponOrArmorByClassOfHero()) {
             item = null;

@@ -157,6 +157,11 @@ public class BoardTests
 
         Commands.Tap(3, 3);
         Assert.Equal("Weapon Rack", card.nameText.text);
+        ((AutoOpeningDoor)Play.Piece("Guard Room Door")).OpenAndRevealRoom();
+        Commands.Wait(0.1f);
+        Commands.Tap(2, 7);
+        Assert.Equal("Orc Warlord", card.nameText.text);
+        Assert.StartsWith("Combat: 4\nDefence: 3\n", card.statsText.text);
 
         Assert.True(gc.overlayMenu.heroCounter4.gameObject.activeSelf);
         Assert.Equal(Color.white, gc.overlayMenu.heroCounter1.color);

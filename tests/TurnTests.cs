@@ -114,7 +114,7 @@ public class TurnTests
     {
         GameControl gc = Play.StartLevel(1, 1, "UnlockedLevel=1");
         Hero knight = (Hero)Play.Piece("Knight");
-        OpenHall();
+        OpenRoom("Hall Door");
         ModelPiece zombie = Play.Piece("Zombie"), warrior = Play.Piece("Skeleton Warrior"), archer = Play.Piece("Skeleton Archer");
         Put(knight, 1, 6);                // in front of the Zombie, which faces south from 1,7
         Put(warrior, 2, 6);               // beside the Knight, facing south
@@ -136,10 +136,33 @@ public class TurnTests
     }
 
     [Fact]
+    public void AMinionTurningToAHeroAcrossAnOpenedDoorKeepsItsFacingUnder360()
+    {
+        GameControl gc = Play.StartLevel(0);
+        OpenRoom("Guard Room Door");
+        ModelPiece knight = Play.Piece("Knight"), orc = Play.Piece("Orc");
+        Play.Piece("Orc Warlord").spellList.Clear(); // his spell's prompt would wait for a tap
+        Put(orc, 1, 4);                   // facing south, inside the door
+        Put(knight, 0, 4);                // beside it: it turns west to him
+        Deck(gc, Card(OrderType.Attack, ThreatType.Wounded), Card(OrderType.Attack, ThreatType.Wounded));
+        Commands.Click("GameControl.PlayerEndTurn");
+        WaitFor(() => gc.gameState == GameState.RoundOver, 60);
+        Assert.Equal(270, orc.facingDirection);
+        WaitFor(() => gc.gameState == GameState.HeroTurn, 3);
+
+        Put(knight, 1, 3);                // across the door: it turns on, past north, to the south
+        Deck(gc, Card(OrderType.Attack, ThreatType.Wounded), Card(OrderType.Attack, ThreatType.Wounded));
+        Commands.Click("GameControl.PlayerEndTurn");
+        WaitFor(() => gc.gameState == GameState.RoundOver, 60);
+        Assert.Equal(180, orc.facingDirection);
+        Assert.Contains("Orc changed facing to South", Logs(Seen()));
+    }
+
+    [Fact]
     public void SupportRaisesTheDeadFromAPileAwayFromTheHeroesAsTheMapsLimitsAllow()
     {
         GameControl gc = Play.StartLevel(1, 1, "UnlockedLevel=1");
-        OpenHall();
+        OpenRoom("Hall Door");
         Play.Piece("Skeleton Warrior").AddWounds(2); // leaves a second pile at 3,8
         Commands.Wait(0.1f);
         Put(Play.Piece("Knight"), 3, 5);             // next to the pile at 3,6
@@ -166,7 +189,7 @@ public class TurnTests
     public void AtTheRoundsEndToughAndRegeneratingMonstersMayHealAndACaveInBuriesItsArea()
     {
         GameControl gc = Play.StartLevel(1, 1, "UnlockedLevel=1");
-        OpenHall();
+        OpenRoom("Hall Door");
         ((AutoOpeningDoor)Play.Piece("Shrine Door")).OpenAndRevealRoom();
         Commands.Wait(0.1f);
         ModelPiece ogre = Play.Piece("Ogre"), troll = Play.Piece("Zombie Troll");
@@ -253,10 +276,10 @@ public class TurnTests
         Assert.Equal(ranking, string.Join(" ", gc.invisibleOverlord.threats.Select(h => h.modelName)));
     }
 
-    /// <summary>Opens the Hall of Bones as a hero's step does; its minions have had a round.</summary>
-    static void OpenHall()
+    /// <summary>Opens the door's room as a hero's step does; its minions have had a round.</summary>
+    static void OpenRoom(string door)
     {
-        ((AutoOpeningDoor)Play.Piece("Hall Door")).OpenAndRevealRoom();
+        ((AutoOpeningDoor)Play.Piece(door)).OpenAndRevealRoom();
         Commands.Wait(0.1f);
         foreach (EnemyMinion m in UnityEngine.Object.FindObjectsOfType<EnemyMinion>())
         {
