@@ -111,11 +111,12 @@ public static class Commands
         }
     }
 
-    /// <summary>Presses a button: calls the public method on the active component of the type
-    /// ("Type.Method", or "Type#N.Method" for the N-th active one in scene order), with no argument
-    /// or one int, number, bool, enum or string argument; then a frame passes. When no component of
-    /// the type is active, a hidden one of the scene is used, as a button wired to a hidden menu
-    /// reaches it.</summary>
+    /// <summary>Presses a button that the screen shows: calls the public method on the active
+    /// component of the type ("Type.Method", or "Type#N.Method" for the N-th active one in scene
+    /// order), with no argument or one int, number, bool, enum or string argument; then a frame
+    /// passes. A shown button or hint label must name the command ("click Type.Method [arg]", an
+    /// int range as "0..N"). When no component of the type is active, the scene's hidden one is
+    /// reached only by a shown label outside it, as a main-menu button opens its menu.</summary>
     public static void Click(string target, string arg = null)
     {
         Match m = Regex.Match(target ?? "", @"^([A-Za-z_][A-Za-z0-9_.]*?)(?:#(\d+))?\.([A-Za-z_][A-Za-z0-9_]*)$");
@@ -130,11 +131,15 @@ public static class Commands
         List<Component> found = InScene(type, true);
         if (found.Count == 0)
         {
-            found = InScene(type, false);
+            found = InScene(type, false).Take(1).ToList();
         }
         if (found.Count == 0) throw new ArgumentException("no " + typeName + " in the scene");
         if (n < 1 || n > found.Count) throw new ArgumentException(typeName + "#" + n + ": there are " + found.Count);
         Component component = found[n - 1];
+        if (!Shown(type, typeName + "." + methodName, arg, component))
+        {
+            throw new ArgumentException("no button shown presses " + target + (arg == null ? "" : " " + arg));
+        }
 
         MethodInfo method;
         object[] args;
@@ -201,7 +206,8 @@ public static class Commands
     }
 
     /// <summary>The screen as text: the game state and stage, every active Text with its path (and
-    /// each picture shown, as its sprite's name), the GUI labels, and each piece on the board (name, tiles, facing, wounds, effects).</summary>
+    /// each picture shown, as its sprite's name), the GUI labels, the tiles of each board highlight
+    /// shown, and each piece on the board (name, tiles, facing, wounds, effects).</summary>
     public static string ScreenText()
     {
         StringBuilder sb = new StringBuilder();
@@ -239,6 +245,13 @@ public static class Commands
 
         if (game && game.currentMap)
         {
+            var highlights = new (string, Func<FloorTile, GameObject>)[] { ("path", t => t.pathHighlight),
+                ("reachable", t => t.movementHighlight), ("attack", t => t.attackHighlight), ("casting", t => t.castingHighlight) };
+            foreach ((string kind, Func<FloorTile, GameObject> on) in highlights)
+            {
+                List<string> tiles = game.currentMap.allFloorTiles.Where(t => on(t)).Select(t => Coord(t.transform.position)).ToList();
+                if (tiles.Count > 0) sb.Append("highlight ").Append(kind).Append(": ").Append(string.Join(" ", tiles)).Append('\n');
+            }
             foreach (ModelPiece piece in game.currentMap.GetComponentsInChildren<ModelPiece>())
             {
                 sb.Append(PieceText(piece)).Append('\n');
@@ -358,6 +371,34 @@ public static class Commands
         {
             Walk(t.GetChild(i), type, activeOnly, list, seen);
         }
+    }
+
+    /// <summary>Whether a shown label names the command and argument, and lies within the
+    /// component, or outside every component of the type.</summary>
+    static bool Shown(Type type, string command, string arg, Component component)
+    {
+        List<Component> ofType = InScene(type, false);
+        foreach (Component label in InScene(typeof(UnityEngine.UI.Text), true))
+        {
+            bool reaches = label.transform.IsChildOf(component.transform) || !ofType.Any(c => label.transform.IsChildOf(c.transform));
+            foreach (Match m in Regex.Matches(((UnityEngine.UI.Text)label).text ?? "", @"click ([\w.]+)(?: ([^\s)]+))?"))
+            {
+                if (reaches && m.Groups[1].Value == command && Fits(arg, m.Groups[2])) return true;
+            }
+        }
+        return false;
+    }
+
+    /// <summary>The argument the label names: none, the same word, or an int within "lo..hi".</summary>
+    static bool Fits(string arg, Group named)
+    {
+        if (!named.Success || arg == null) return !named.Success && arg == null;
+        string[] range = named.Value.Split(new[] { ".." }, StringSplitOptions.None);
+        if (range.Length == 2 && int.TryParse(arg, NumberStyles.Integer, Inv, out int i))
+        {
+            return i >= int.Parse(range[0], Inv) && i <= int.Parse(range[1], Inv);
+        }
+        return string.Equals(arg, named.Value, StringComparison.OrdinalIgnoreCase);
     }
 
     static Type FindType(string name)

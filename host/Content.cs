@@ -436,8 +436,9 @@ public static class Content
         cards.Add(ItemCard(ItemType.PotionOfResilience));
         cards.Add(ItemCard(ItemType.HastePotion));
         cards.Add(ItemCard(ItemType.EnergyCrystalPower1));
-        cards.Add(ItemCard(ItemType.RoyalTreasureChest));
-        cards.Add(ItemCard(ItemType.PieceOfElsharasHeart));
+        // Three chests and four heart pieces win the quest, so their cards are listed that often.
+        Treasure chest = ItemCard(ItemType.RoyalTreasureChest), heart = ItemCard(ItemType.PieceOfElsharasHeart);
+        cards.AddRange(new[] { chest, chest, chest, heart, heart, heart, heart });
         cards.Add(Card("Poison Needle", TreasureType.Trap, "A hidden needle springs from the stonework: suffer 1 wound and lose the turn."));
         cards.Add(Card("Wandering Monster", TreasureType.WanderingMonster, "A monster hears the search and attacks."));
         cards.Add(Card("Wandering Monster", TreasureType.WanderingMonster, "A monster hears the search and attacks."));

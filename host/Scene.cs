@@ -322,8 +322,12 @@ public static class Scene
         GameObject log = Ui("InfoLog", go.transform);
         ((RectTransform)log.transform).anchoredPosition = new Vector2(-96, 0);
         Button("InfoLogTab", log.transform, "Game Log (click OverlayMenu.ToggleInfoLogTab)");
-        menu.infoLogExpandImage = Img("ExpandImage", log.transform).gameObject;
-        menu.infoLogHideImage = Img("HideImage", log.transform).gameObject;
+        // The tab shows one picture or the other: the log is closed or open.
+        Image expand = Img("ExpandImage", log.transform), hide = Img("HideImage", log.transform);
+        expand.sprite = Blank("GameLogClosed");
+        hide.sprite = Blank("GameLogOpen");
+        menu.infoLogExpandImage = expand.gameObject;
+        menu.infoLogHideImage = hide.gameObject;
         menu.infoLogExpandImage.SetActive(false);
         menu.gameLogText = Label("GameLogText", log.transform);
         menu.infoLog = log;
@@ -426,7 +430,9 @@ public static class Scene
         panel.MagicSchoolImage = Img("MagicSchoolImage", panelGO.transform);
         panel.castSpellButton = Button("CastSpellButton", panelGO.transform, "Cast (click SpellPanel.CastSpell)");
         panel.castAttackSpellUsingPowerCrystalButton = Button("CastUsingCrystalButton", panelGO.transform, "Cast using a crystal (click SpellPanel.CastAttackSpellUsingPowerCrystal)");
-        panel.reduceCoolDownButton = Button("ReduceCoolDownButton", panelGO.transform, "Reduce Cooldown (click SpellPanel.ReduceCoolDown)");
+        panel.reduceCoolDownButton = Button("ReduceCoolDownButton", panelGO.transform, "Reduce Cooldown");
+        // The panel writes the crystal's name over the button's text, so the command has its own label.
+        Label("Hint", panel.reduceCoolDownButton.transform, "(click SpellPanel.ReduceCoolDown)");
         menu.spellPanelPrefab = panelGO;
         return menu;
     }

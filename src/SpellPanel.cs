@@ -109,9 +109,7 @@ public class SpellPanel : MonoBehaviour
             crystalToReduceCoolDown = gc.selectedModelPiece.GetItemOfType(ItemType.EnergyCrystalPower3);
         }
 
-        // With the button deactivated here, activeInHierarchy is false, so the label below is
-        // never set.
-        reduceCoolDownButton.SetActive(false);
+        reduceCoolDownButton.SetActive(crystalToReduceCoolDown && spell.roundsToCooldown > 0);
 
         if (reduceCoolDownButton.activeInHierarchy && crystalToReduceCoolDown)
         {

@@ -52,6 +52,13 @@ namespace UnityEngine
 
         internal static void Changed() { stamp++; GameObject.activeStamp++; }
 
+        /// <summary>True for this transform and any below the given one.</summary>
+        public bool IsChildOf(Transform p)
+        {
+            for (Transform t = this; t != null; t = t.parentT) if (t == p) return true;
+            return false;
+        }
+
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
 

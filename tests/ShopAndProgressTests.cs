@@ -116,6 +116,7 @@ public class ShopAndProgressTests
         Move(1, 3);
         Commands.Click("TutorialMenu.HideMenu");
         Move(2, 5, 3);
+        Commands.Tap(2, 5); // the Knight's buttons
         Commands.Click("GameControl.ShootSelected");
         Commands.Tap(2, 7);
         Commands.Wait(10);
@@ -188,13 +189,14 @@ public class ShopAndProgressTests
         Commands.Click("GameControl.ConfirmFightOrEnd");
         Assert.True(gc.endGameLoseMenu.gameObject.activeSelf);
 
-        // the Outpost: CrippleAll. With the others crippled, the Knight's search (seed 10) finds a
+        // the Outpost: CrippleAll. With the others crippled, the Knight's search (seed 41) finds a
         // poison needle.
-        gc = Play.StartLevel(0, 10);
+        gc = Play.StartLevel(0, 41);
         foreach (Hero hero in gc.heroes)
         {
             hero.woundCounters = hero.hitPoints - (hero.modelName == "Knight" ? 1 : 0);
         }
+        Commands.Tap(1, 1); // the Knight's buttons
         Commands.Click("FeatsMenu.ShowMenu");
         Commands.Click("FeatPanel.PerformFeat"); // Search for Treasure
         Commands.Wait(2);

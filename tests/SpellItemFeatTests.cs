@@ -99,6 +99,7 @@ public class SpellItemFeatTests
         Assert.False(wizard.CanCastThisSpellThisTurn(SpellOf(wizard, SpellType.FireOfWrath)));
         Spell genie = SpellOf(wizard, SpellType.Genie);
         Assert.Equal(1, genie.roundsToCooldown);
+        Commands.Tap(3, 0); // the Wizard's buttons
         Commands.Click("SpellBookMenu.ShowMenu");
         int panel = System.Array.FindIndex(gc.spellBookMenu.GetComponentsInChildren<SpellPanel>(), p => p.spell == genie) + 1;
         Commands.Click("SpellPanel#" + panel + ".ReduceCoolDown");
@@ -405,6 +406,7 @@ public class SpellItemFeatTests
         for (int shot = 1; shot <= 3; shot++)
         {
             Assert.True(elf.CanShootThisTurn());
+            Commands.Tap(2, 0); // the Elf's buttons
             Commands.Click("GameControl.ShootSelected");
             Commands.Tap(4, 4);
             Commands.Wait(12);

@@ -120,7 +120,7 @@ public class TurnTests
         Put(warrior, 2, 6);               // beside the Knight, facing south
         knight.ChangeGoldCount(50);
         Deck(gc, Card(OrderType.Attack, ThreatType.Richest), Card(OrderType.Attack, ThreatType.Richest));
-        Commands.Click("GameControl.PlayerEndTurn");
+        gc.PlayerEndTurn();
         WaitFor(() => gc.gameState == GameState.RoundOver, 60);
 
         List<string> logs = Logs(Seen());
@@ -145,14 +145,14 @@ public class TurnTests
         Put(orc, 1, 4);                   // facing south, inside the door
         Put(knight, 0, 4);                // beside it: it turns west to him
         Deck(gc, Card(OrderType.Attack, ThreatType.Wounded), Card(OrderType.Attack, ThreatType.Wounded));
-        Commands.Click("GameControl.PlayerEndTurn");
+        gc.PlayerEndTurn();
         WaitFor(() => gc.gameState == GameState.RoundOver, 60);
         Assert.Equal(270, orc.facingDirection);
         WaitFor(() => gc.gameState == GameState.HeroTurn, 3);
 
         Put(knight, 1, 3);                // across the door: it turns on, past north, to the south
         Deck(gc, Card(OrderType.Attack, ThreatType.Wounded), Card(OrderType.Attack, ThreatType.Wounded));
-        Commands.Click("GameControl.PlayerEndTurn");
+        gc.PlayerEndTurn();
         WaitFor(() => gc.gameState == GameState.RoundOver, 60);
         Assert.Equal(180, orc.facingDirection);
         Assert.Contains("Orc changed facing to South", Logs(Seen()));
@@ -171,7 +171,7 @@ public class TurnTests
         UnityEngine.Object mummy = limits.Find(o => o.name == "Mummy");
         limits.RemoveAll(o => o.name != "Zombie" && o.name != "SkeletonArcher");
         Deck(gc, Card(OrderType.Support, ThreatType.Wounded), Card(OrderType.Support, ThreatType.Wounded));
-        Commands.Click("GameControl.PlayerEndTurn");
+        gc.PlayerEndTurn();
         WaitFor(() => gc.gameState == GameState.HeroTurn, 60);
         Assert.Equal(new[] { "Raised a Zombie at 3,8" }, Logs(Seen()).Where(l => l.StartsWith("Raised")));
         Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<Zombie>().Length);
@@ -179,7 +179,7 @@ public class TurnTests
         // with a Mummy allowed, the pile next to the Knight is the only one left
         limits.Add(mummy);
         Deck(gc, Card(OrderType.Support, ThreatType.Wounded), Card(OrderType.Support, ThreatType.Wounded));
-        Commands.Click("GameControl.PlayerEndTurn");
+        gc.PlayerEndTurn();
         WaitFor(() => gc.gameState == GameState.HeroTurn, 60);
         Assert.Equal(new[] { "Raised a Mummy at 3,6" }, Logs(Seen()).Where(l => l.StartsWith("Raised")));
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<PileOfBonesToken>());
@@ -196,7 +196,8 @@ public class TurnTests
         ogre.woundCounters = 1;
         troll.woundCounters = 1;
         Commands.TakeOutput();
-        Commands.Click("GameControl.EndOverlordTurn");
+        gc.EndOverlordTurn();
+        Commands.Wait(Frames.FrameTime);
         string seen = Commands.TakeOutput();
         foreach ((ModelPiece m, string ability, int least) in new[] { (ogre, "Tough", 6), (troll, "Regenerate", 5) })
         {
@@ -214,7 +215,8 @@ public class TurnTests
         Commands.Wait(0.1f);
         ModelPiece dwarf = Play.Piece("Dwarf");
         Put(dwarf, 6, 7);
-        Commands.Click("GameControl.EndOverlordTurn");
+        gc.EndOverlordTurn();
+        Commands.Wait(Frames.FrameTime);
         Commands.Wait(2);
         Assert.Contains("Avalanche!", Logs(Seen()));
         Assert.Equal(GameState.PlayerLostEndGame, gc.gameState);
@@ -271,7 +273,7 @@ public class TurnTests
     {
         IOCard card = Card(OrderType.Attack, threats);
         Deck(gc, card, card);
-        Commands.Click("GameControl.PlayerEndTurn");
+        gc.PlayerEndTurn();
         WaitFor(() => gc.gameState == GameState.HeroTurn, 3);
         Assert.Equal(ranking, string.Join(" ", gc.invisibleOverlord.threats.Select(h => h.modelName)));
     }
