@@ -103,15 +103,15 @@ public class CameraControl : MonoBehaviour
 					GetComponent<Camera>().orthographicSize = fov;
 					touchDistance = Vector2.Distance(Input.touches[1].position, Input.touches[0].position);
 				}
-				// When one finger of a pinch lifts, the pan anchor moves to the finger that stays
-				// down so the camera does not jump.
+				// When one finger of a pinch lifts, the pan anchor is cleared so the finger that
+				// stays down sets a new one on the board and the camera does not jump.
 				if (Input.touches[1].phase == TouchPhase.Ended)
 				{
-					firstMousePos = Input.touches[0].position;
+					firstMousePos = Vector3.zero;
 				}
 				if (Input.touches[0].phase == TouchPhase.Ended)
 				{
-					firstMousePos = Input.touches[1].position;
+					firstMousePos = Vector3.zero;
 				}
 			}
 			else

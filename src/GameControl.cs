@@ -992,15 +992,15 @@ public class GameControl : MonoBehaviour {
 
                 overlayMenu.AddGameLogText("Cave In Check. Player Roll: " + playerRoll + " DM Roll: " + dmRoll);
 
-                if (playerRoll != dmRoll) {
-                }
-                
-                overlayMenu.AddGameLogText("Avalanche!");
-                token.CaveInThisArea();
+                // The roof falls only when the two rolls match.
+                if (playerRoll == dmRoll) {
+                    overlayMenu.AddGameLogText("Avalanche!");
+                    token.CaveInThisArea();
 
-                if (gameState == GameState.PlayerLostEndGame) {
-                    //player has lost the game.
-                    return;
+                    if (gameState == GameState.PlayerLostEndGame) {
+                        //player has lost the game.
+                        return;
+                    }
                 }
             } else {
             }

@@ -315,7 +315,9 @@ public class InvisibleOverlord : MonoBehaviour
         {
             ((IOCard)currentCard).orderType = OrderType.Attack;
         }
-        if (((IOCard)currentCard).orderType == OrderType.Attack || ((IOCard)currentCard).orderType == OrderType.GangUp )
+        // A fall back to Support below holds for this command only; the card keeps its order.
+        OrderType orderType = ((IOCard)currentCard).orderType;
+        if (orderType == OrderType.Attack || orderType == OrderType.GangUp )
         {
             // Threats are tried in rank order. For each threat every option below is tried before
             // moving on to the next hero.
@@ -495,10 +497,10 @@ public class InvisibleOverlord : MonoBehaviour
                     }
                 }
             }
-            ((IOCard)currentCard).orderType = OrderType.Support;
+            orderType = OrderType.Support;
         }
 
-        if (((IOCard)currentCard).orderType == OrderType.Support) {
+        if (orderType == OrderType.Support) {
             // In support, raising the dead comes before any spell or move.
             if (RaiseSomeDead())
             {
@@ -587,7 +589,7 @@ public class InvisibleOverlord : MonoBehaviour
                             {
                                 closestMinion = m;
                             }
-                            else if (Vector3.Distance(m.transform.position, h.transform.position) > Vector3.Distance(closestMinion.transform.position, h.transform.position))
+                            else if (Vector3.Distance(m.transform.position, h.transform.position) < Vector3.Distance(closestMinion.transform.position, h.transform.position))
                             {
                                 closestMinion = m;
                             }

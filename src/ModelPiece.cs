@@ -139,9 +139,8 @@ public class ModelPiece : MonoBehaviour {
         //generate hero spells
         foreach (Spell spell in gc.heroShop.allHeroSpells) {
             // Every hero-shop spell from one of this piece's magic schools is added to
-            // startingSpells. That list is never cleared here, so each later ResetGame adds the
-            // same spells again, and more spells are created each time.
-            if (magicSchools.Contains(spell.magicSchool)) {
+            // startingSpells once, so a later ResetGame does not add the same spells again.
+            if (magicSchools.Contains(spell.magicSchool) && !startingSpells.Contains(spell.gameObject)) {
                 startingSpells.Add(spell.gameObject);
             }
         }
@@ -279,13 +278,12 @@ public class ModelPiece : MonoBehaviour {
         //heal model of spells that have runout
         foreach (Spell spell in spellsInEffect) {
             // roundsInEffect of 0 means permanent. A spell with 1 drops to 0 now and is removed in
-            // this same pass. A spell that starts at 0 would also be removed here, since it
-            // matches the same check.
+            // this same pass.
             if (spell.roundsInEffect > 0) { //0 is permanent
                 spell.roundsInEffect -= 1;
-            }
-            if (spell.roundsInEffect == 0) {
-                toRemove.Add(spell);
+                if (spell.roundsInEffect == 0) {
+                    toRemove.Add(spell);
+                }
             }
         }
         // Removal happens in a second loop because changing spellsInEffect while looping over it
@@ -310,9 +308,9 @@ public class ModelPiece : MonoBehaviour {
             // turn.
             if (feat.turnsInEffect > 0) { //0 is permanent
                 feat.turnsInEffect -= 1;
-            }
-            if (feat.turnsInEffect == 0) {
-                toRemoveFeat.Add(feat);
+                if (feat.turnsInEffect == 0) {
+                    toRemoveFeat.Add(feat);
+                }
             }
         }
         foreach (Feat feat in toRemoveFeat) {

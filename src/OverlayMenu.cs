@@ -187,10 +187,14 @@ public class OverlayMenu : MonoBehaviour
             LeanTween.moveLocal(dice, movePosition, moveTime);
             LeanTween.rotateAroundLocal(dice, Vector3.right, Random.Range(360f, 720f), moveTime / 2f);
             LeanTween.rotateLocal(dice, ForceDiceSide(diceRolls[i]), moveTime / 2f).setDelay(moveTime / 2f);
-            // The die is declared inside the loop, so each callback pops off its own die.
+            // The die is declared inside the loop, so each callback pops off its own die. Skips
+            // dice already destroyed before the delay ends, for example by CleanUpFight.
             LeanTween.delayedCall(3f + i, () =>
             {
-                dice.GetComponent<DiceControl>().PopOff();
+                if (dice)
+                {
+                    dice.GetComponent<DiceControl>().PopOff();
+                }
             });
             rolls += diceRolls[i] + " ";
         }

@@ -25,7 +25,8 @@ public class Room : MonoBehaviour
     public void RevealRoom()
     {
         gameObject.SetActive(true);
-        foreach (FloorTile ft in tilesInRoom)
+        // Start may not have run yet, so the tiles are collected here too.
+        foreach (FloorTile ft in GetTilesInRoom())
         {
             foreach (ModelPiece mp in ft.occupyingModelPieces)
             {

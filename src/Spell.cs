@@ -294,11 +294,9 @@ public class Spell : MonoBehaviour
                 gc.overlayMenu.AddGameLogText(GetModel().modelName + " casts " + spellName + ". " + "Die Rolls: " + dieRoll1 + " " + dieRoll2 + ". " + model.modelName + " takes " + wounds + " damage");
                 gc.overlayMenu.DrawPrompt(GetModel().modelName + " casts " + spellName + ". " + model.modelName + " takes " + wounds + " damage. Tap to continue.");
 
-                // However many dice hit, AddWounds is passed 1, so a message saying 2 damage still
-                // applies a single wound.
                 if (wounds > 0)
                 {
-                    gc.ProcessCombatEffect(model.AddWounds(1), model);
+                    gc.ProcessCombatEffect(model.AddWounds(wounds), model);
                 }
 
                 return true;
@@ -453,7 +451,7 @@ public class Spell : MonoBehaviour
 
                 if (wounds > 0)
                 {
-                    gc.ProcessCombatEffect(model.AddWounds(1), model);
+                    gc.ProcessCombatEffect(model.AddWounds(wounds), model);
                 }
 
                 return true;

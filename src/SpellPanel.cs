@@ -67,15 +67,15 @@ public class SpellPanel : MonoBehaviour
         castSpellButton.SetActive(spell.GetModel().IsWaitingOrder() && spell.GetModel().CanCastThisSpellThisTurn(spell));
 
         // A panel is rotated 90 degrees for a 1-round cooldown and 180 for 2 or more, unless the
-        // selected piece has Focus. The button gets the opposite rotation so it stays upright.
-        if (spell.roundsToCooldown == 1 && !gc.selectedModelPiece.IsAffectedByFeat(FeatType.Focus))
+        // spell's owner has Focus. The button gets the opposite rotation so it stays upright.
+        if (spell.roundsToCooldown == 1 && !spell.GetModel().IsAffectedByFeat(FeatType.Focus))
         {
             transform.localRotation = Quaternion.Euler(0, 0, 90); 
             transform.localScale = Vector3.one * 0.7f;
             reduceCoolDownButton.transform.localRotation = Quaternion.Euler(0, 0, -90);
         }
 
-        if (spell.roundsToCooldown >= 2 && !gc.selectedModelPiece.IsAffectedByFeat(FeatType.Focus))
+        if (spell.roundsToCooldown >= 2 && !spell.GetModel().IsAffectedByFeat(FeatType.Focus))
         {
             transform.localRotation = Quaternion.Euler(0, 0, 180); 
             transform.localScale = Vector3.one * 0.7f;
@@ -83,30 +83,30 @@ public class SpellPanel : MonoBehaviour
         }
 
         // For casting, the strongest crystal is preferred, checking power 3, then 2, then 1.
-        Item item = gc.selectedModelPiece.GetItemOfType(ItemType.EnergyCrystalPower3);
+        Item item = spell.GetModel().GetItemOfType(ItemType.EnergyCrystalPower3);
 
         if (!item)
         { 
-            item = gc.selectedModelPiece.GetItemOfType(ItemType.EnergyCrystalPower2);
+            item = spell.GetModel().GetItemOfType(ItemType.EnergyCrystalPower2);
         }
 
         if (!item)
         {
-            item = gc.selectedModelPiece.GetItemOfType(ItemType.EnergyCrystalPower1);
+            item = spell.GetModel().GetItemOfType(ItemType.EnergyCrystalPower1);
         }
 
         // For cutting a cooldown, the weakest crystal is preferred, checking power 1, then 2, then
         // 3.
-        Item crystalToReduceCoolDown = gc.selectedModelPiece.GetItemOfType(ItemType.EnergyCrystalPower1);
+        Item crystalToReduceCoolDown = spell.GetModel().GetItemOfType(ItemType.EnergyCrystalPower1);
 
         if (!crystalToReduceCoolDown)
         {
-            crystalToReduceCoolDown = gc.selectedModelPiece.GetItemOfType(ItemType.EnergyCrystalPower2);
+            crystalToReduceCoolDown = spell.GetModel().GetItemOfType(ItemType.EnergyCrystalPower2);
         }
 
         if (!crystalToReduceCoolDown)
         {
-            crystalToReduceCoolDown = gc.selectedModelPiece.GetItemOfType(ItemType.EnergyCrystalPower3);
+            crystalToReduceCoolDown = spell.GetModel().GetItemOfType(ItemType.EnergyCrystalPower3);
         }
 
         reduceCoolDownButton.SetActive(crystalToReduceCoolDown && spell.roundsToCooldown > 0);

@@ -161,6 +161,7 @@ public class ShopAndProgressTests
         EndTurns(2);
         Move(4, 7, 3); // opens the Collapsing Gallery
         Move(5, 7);
+        Random.InitState(4); // the cave-in check's two rolls match
         EndTurns(2);
         WaitFor(() => gc.gameState == GameState.PlayerLostEndGame);
         Commands.Wait(1);

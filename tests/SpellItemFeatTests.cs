@@ -58,16 +58,21 @@ public class SpellItemFeatTests
 
         Cast(wizard, SpellType.Tempest, 4, 4);
         Assert.True(archer.IsAffectedByThingsThatTakeAwayATurn());
-        Cast(wizard, SpellType.BallOfFlame, 4, 4);
-        Assert.Contains("Wizard casts Ball of Flame. Die Rolls: ", Play.Log());
 
         // the genie attacks with its own five dice, not the wizard's
+        Random.InitState(9);
         Cast(wizard, SpellType.Genie, 4, 4);
         Commands.Wait(12);
         Assert.Contains("Genie Magical attack on Skeleton Archer", Play.Log());
-        Assert.Contains("Combat result Hits: 3 Misses: 2", Play.Log());
-        Assert.Null(Play.Piece("Skeleton Archer"));
+        Assert.Contains("Combat result Hits: 0 Misses: 5", Play.Log());
         Assert.Equal(GameStage.WaitingOrder, gc.gameStage);
+
+        // both dice of the ball hit: the two wounds bone the skeleton
+        Cast(wizard, SpellType.BallOfFlame, 4, 4);
+        Assert.Contains("Wizard casts Ball of Flame. Die Rolls: 1 4. Skeleton Archer takes 2 damage", Play.Log());
+        Assert.Contains("Effect on Skeleton Archer: Boned", Play.Log());
+        Commands.Wait(3);
+        Assert.Null(Play.Piece("Skeleton Archer"));
 
         Assert.False(wizard.CanCastThisSpellThisTurn(SpellOf(wizard, SpellType.Avalanche)));
         Assert.False(wizard.CanCastThisSpellThisTurn(SpellOf(wizard, SpellType.FireOfWrath)));
@@ -120,7 +125,10 @@ public class SpellItemFeatTests
         Cast(elf, SpellType.Sleep, 4, 4);
         Assert.True(Play.Piece("Skeleton Archer").IsAffectedBySpell(SpellType.Sleep));
         EndTurns(1);
+        Random.InitState(1); // both dice hit: the two wounds bone the skeleton
         Cast(wizard, SpellType.Avalanche, 4, 4);
+        Assert.Contains("Wizard casts Avalanche. Die Rolls: 2 1. Skeleton Archer takes 2 damage", Play.Log());
+        Assert.Contains("Effect on Skeleton Archer: Boned", Play.Log());
         Assert.False(wizard.CanCastThisSpellThisTurn(SpellOf(wizard, SpellType.Genie)));
     }
 

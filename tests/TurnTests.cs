@@ -47,6 +47,9 @@ public class TurnTests
         dwarf.AddSpellEffect(SpellOf(gc, SpellType.Sleep), wizard);      // 3 rounds
         wizard.AddSpellEffect(SpellOf(gc, SpellType.Courage), wizard);   // 2 rounds
         dwarf.AddFeatEffect(dwarf.GetFeatOfType(FeatType.Camouflage));  // 1 round
+        dwarf.AddSpellEffect(SpellOf(gc, SpellType.RockSkin), wizard).roundsInEffect = 0; // permanent
+        wizard.AddFeatEffect(wizard.GetFeatOfType(FeatType.Focus));
+        wizard.featsInEffect.Last().turnsInEffect = 0;                  // permanent
         Spell flame = wizard.spellList.Find(s => s.spellType == SpellType.BallOfFlame);
         int cooldown = flame.roundsToCooldown;
 
@@ -65,6 +68,8 @@ public class TurnTests
         NextRound(gc);
         Assert.False(wizard.IsAffectedBySpell(SpellType.Courage));
         Assert.Contains("Courage effect removed from Wizard", Logs(Seen()));
+        Assert.True(dwarf.IsAffectedBySpell(SpellType.RockSkin));
+        Assert.True(wizard.IsAffectedByFeat(FeatType.Focus));
     }
 
     [Fact]
@@ -186,6 +191,21 @@ public class TurnTests
     }
 
     [Fact]
+    public void SupportMovesTheMinionClosestToTheThreatFirst()
+    {
+        GameControl gc = Play.StartLevel(1, 1, "UnlockedLevel=1");
+        OpenRoom("Hall Door");
+        gc.currentMap.raiseDeadLimits.Clear();
+        Put(Play.Piece("Knight"), 1, 5);
+        Deck(gc, Card(OrderType.Support, ThreatType.Wounded), Card(OrderType.Support, ThreatType.Wounded));
+        gc.PlayerEndTurn();
+        WaitFor(() => gc.gameState == GameState.HeroTurn, 60);
+        // the Zombie 2 squares away, the Skeleton Archer about 3.2, the Skeleton Warrior about 3.6
+        Assert.Equal(new[] { "Zombie", "Skeleton Archer", "Skeleton Warrior" },
+            Logs(Seen()).Where(l => l.Contains(" moves ")).Select(l => l.Substring(0, l.IndexOf(" moves "))));
+    }
+
+    [Fact]
     public void AtTheRoundsEndToughAndRegeneratingMonstersMayHealAndACaveInBuriesItsArea()
     {
         GameControl gc = Play.StartLevel(1, 1, "UnlockedLevel=1");
@@ -215,10 +235,21 @@ public class TurnTests
         Commands.Wait(0.1f);
         ModelPiece dwarf = Play.Piece("Dwarf");
         Put(dwarf, 6, 7);
+        Commands.TakeOutput();
+        UnityEngine.Random.InitState(1); // the rolls differ: the roof holds
+        gc.EndOverlordTurn();
+        WaitFor(() => gc.gameState == GameState.HeroTurn, 3);
+        List<string> logs = Logs(Seen());
+        Assert.Contains("Cave In Check. Player Roll: 1 DM Roll: 3", logs);
+        Assert.DoesNotContain("Avalanche!", logs);
+        Assert.NotNull(Play.Piece("Cracked Ceiling"));
+        UnityEngine.Random.InitState(5); // the rolls match
         gc.EndOverlordTurn();
         Commands.Wait(Frames.FrameTime);
         Commands.Wait(2);
-        Assert.Contains("Avalanche!", Logs(Seen()));
+        logs = Logs(Seen());
+        Assert.Contains("Cave In Check. Player Roll: 2 DM Roll: 2", logs);
+        Assert.Contains("Avalanche!", logs);
         Assert.Equal(GameState.PlayerLostEndGame, gc.gameState);
         Room gallery = dwarf.currentTiles[0].GetRoom();
         Assert.All(gallery.tilesInRoom, t => Assert.Contains(t.occupyingModelPieces, p => p.name.StartsWith("Rubble")));
@@ -276,6 +307,7 @@ public class TurnTests
         gc.PlayerEndTurn();
         WaitFor(() => gc.gameState == GameState.HeroTurn, 3);
         Assert.Equal(ranking, string.Join(" ", gc.invisibleOverlord.threats.Select(h => h.modelName)));
+        Assert.Equal(OrderType.Attack, card.orderType); // no minion could attack: it supported, the card stays
     }
 
     /// <summary>Opens the door's room as a hero's step does; its minions have had a round.</summary>
