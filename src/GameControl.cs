@@ -1182,11 +1182,11 @@ public class GameControl : MonoBehaviour {
 
     public void PlayClip(AudioClip clipToPlay) {
         if (clipToPlay != null) {
-            GameObject testaudio = new GameObject ();
-            testaudio.AddComponent<AudioSource>();
-            testaudio.GetComponent<AudioSource> ().clip = clipToPlay;
-            testaudio.GetComponent<AudioSource> ().Play ();
-            Destroy (testaudio, clipToPlay.length);
+            GameObject audioObject = new GameObject ();
+            audioObject.AddComponent<AudioSource>();
+            audioObject.GetComponent<AudioSource> ().clip = clipToPlay;
+            audioObject.GetComponent<AudioSource> ().Play ();
+            Destroy (audioObject, clipToPlay.length);
         }
     }
 
@@ -1323,20 +1323,20 @@ public class GameControl : MonoBehaviour {
     /// </summary>
     /// <param name="spell"></param>
     public void ReduceCoolDownOnSpell(Spell spell) {
-        Item item0 = selectedModelPiece.GetItemOfType(ItemType.EnergyCrystalPower1);
+        Item crystal = selectedModelPiece.GetItemOfType(ItemType.EnergyCrystalPower1);
 
-        if (item0 == null) {
-            item0 = selectedModelPiece.GetItemOfType(ItemType.EnergyCrystalPower2);
+        if (crystal == null) {
+            crystal = selectedModelPiece.GetItemOfType(ItemType.EnergyCrystalPower2);
         }
 
-        if (item0 == null) {
-            item0 = selectedModelPiece.GetItemOfType(ItemType.EnergyCrystalPower3);
+        if (crystal == null) {
+            crystal = selectedModelPiece.GetItemOfType(ItemType.EnergyCrystalPower3);
         }
 
-        if (item0) {
+        if (crystal) {
             //choose energy crystal with lowest power.
             spell.roundsToCooldown -= 1;
-            selectedModelPiece.RemoveItem(item0);
+            selectedModelPiece.RemoveItem(crystal);
             spellBookMenu.ShowMenu(null);
         }
     }
@@ -1347,18 +1347,18 @@ public class GameControl : MonoBehaviour {
     /// <param name="spell"></param>
     public void CastAttackSpellUsingPowerCrystal(Spell spell) {
 
-        Item item0 = selectedModelPiece.GetItemOfType(ItemType.EnergyCrystalPower3);
+        Item crystal = selectedModelPiece.GetItemOfType(ItemType.EnergyCrystalPower3);
 
-        if (item0 == null) {
-            item0 = selectedModelPiece.GetItemOfType(ItemType.EnergyCrystalPower2);
+        if (crystal == null) {
+            crystal = selectedModelPiece.GetItemOfType(ItemType.EnergyCrystalPower2);
         }
 
-        if (item0 == null) {
-            item0 = selectedModelPiece.GetItemOfType(ItemType.EnergyCrystalPower1);
+        if (crystal == null) {
+            crystal = selectedModelPiece.GetItemOfType(ItemType.EnergyCrystalPower1);
         }
 
-        if (item0) {
-            currentItem = item0;
+        if (crystal) {
+            currentItem = crystal;
             CastSpell(spell);
         }
     }

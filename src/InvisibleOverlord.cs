@@ -692,14 +692,14 @@ public class InvisibleOverlord : MonoBehaviour
             // the hero, then fights. Otherwise the next command is issued.
             if (currentMinion.CanFight(null, false) && hero.StandingOnListOfTiles(currentMinion.GetTilesAdjacentNormal(false)))
             {
-                bool factored90 = false;
+                bool turned = false;
                 while (true)
                 {
                     if (hero.currentTiles.Contains(currentMinion.GetTileInFront())) {
                         gc.SelectModel(currentMinion);
 
                         // The facing change is logged only if the minion actually turned.
-                        if (factored90)
+                        if (turned)
                         {
                             gc.overlayMenu.AddGameLogText(currentMinion.modelName + " changed facing to " + currentMinion.GetFacingDirectionText());
                         }
@@ -709,7 +709,7 @@ public class InvisibleOverlord : MonoBehaviour
                     }
                     else
                     {
-                        factored90 = true;
+                        turned = true;
                         currentMinion.ChangeFacingDirection(currentMinion.facingDirection + 90);
                     }
                 }

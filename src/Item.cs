@@ -102,9 +102,9 @@ public class Item : MonoBehaviour
         {
             foreach (FloorTile f in GetModel().GetTilesAdjacentNormal())
             {
-                foreach ( ModelPiece oot in f.occupyingModelPieces )
+                foreach ( ModelPiece occupant in f.occupyingModelPieces )
                 {
-                    if ( oot is SkeletonWarrior || oot is Zombie || oot is Mummy)
+                    if ( occupant is SkeletonWarrior || occupant is Zombie || occupant is Mummy)
                     {
                         return true;
                     }
@@ -284,11 +284,11 @@ public class Item : MonoBehaviour
             // With no target given, the target is the adjacent undead that CanBeUsedNow found.
             foreach (FloorTile f in GetModel().GetTilesAdjacentNormal())
             {
-                foreach ( ModelPiece oot in f.occupyingModelPieces )
+                foreach ( ModelPiece occupant in f.occupyingModelPieces )
                 {
-                    if ( !targetModel && (oot is SkeletonWarrior || oot is Zombie || oot is Mummy))
+                    if ( !targetModel && (occupant is SkeletonWarrior || occupant is Zombie || occupant is Mummy))
                     {
-                        targetModel = oot;
+                        targetModel = occupant;
                     }
                 }
             }

@@ -571,21 +571,20 @@ public class ModelPiece : MonoBehaviour {
 
     /// <summary>
     /// Picks the reachable tile nearest the target by straight-line distance. Only tiles in the
-    /// target's room, other than the target itself, are candidates. The list is named tilesToRemove
-    /// but holds the tiles that are kept. Returns null if none are left.
+    /// target's room, other than the target itself, are candidates. Returns null if none are left.
     /// </summary>
     public FloorTile GetClosestValidMoveTowardTile(FloorTile targetTile) {
         List<FloorTile> validMoveTiles = GetListOfValidMoveTiles();
-        List<FloorTile> tilesToRemove = new List<FloorTile>();
-        tilesToRemove.AddRange(validMoveTiles);
+        List<FloorTile> candidateTiles = new List<FloorTile>();
+        candidateTiles.AddRange(validMoveTiles);
         foreach (FloorTile tile in validMoveTiles) {
             if (tile == targetTile || tile.GetRoom() != targetTile.GetRoom()) { //we are not in the same room (door/corridor are technically seperate, not doing targets on these)
-                tilesToRemove.Remove(tile);
+                candidateTiles.Remove(tile);
             }
         }
 
         FloorTile closestTile = null;
-        foreach (FloorTile tile in tilesToRemove) {
+        foreach (FloorTile tile in candidateTiles) {
             if (closestTile == null) {
                 closestTile = tile;
             } else {
@@ -1103,10 +1102,10 @@ public class ModelPiece : MonoBehaviour {
     /// </summary>
     public Spell AddSpellEffect(Spell spell, ModelPiece ownerModel) {
         GameObject newspell = Instantiate(spell.gameObject, transform);
-        Spell newspellScirpy = newspell.GetComponent<Spell>();
-        newspellScirpy.spellEffectOwnerModel = ownerModel; //who cast it / who is in charge of this effect
-        spellsInEffect.Add(newspellScirpy);
-        return newspellScirpy;
+        Spell newSpellEffect = newspell.GetComponent<Spell>();
+        newSpellEffect.spellEffectOwnerModel = ownerModel; //who cast it / who is in charge of this effect
+        spellsInEffect.Add(newSpellEffect);
+        return newSpellEffect;
     }
 
     public bool IsAffectedBySpell(SpellType spellType) {
