@@ -199,7 +199,7 @@ public class Feat : MonoBehaviour
 
 			if (!currentRoom.searchedForTreasure)
 			{
-				Treasure t = gc.treasureMenu.ShowMenu(GetModel());
+				gc.treasureMenu.ShowMenu(GetModel());
 				currentRoom.searchedForTreasure = true;
 			}
 		}

@@ -56,25 +56,25 @@ public class FloorTile : MonoBehaviour
         }
         // The diagonal lookups build nothing; they only fill the neighbour cache for later
         // GetTileInDirection calls.
-        FloorTile offset = GetTileInDirection(45);
+        GetTileInDirection(45);
         //right
         if (!GetTileInDirection(90))
         {
             MakeWallFacing(90);
         }
-        FloorTile offset2 = GetTileInDirection(135);
+        GetTileInDirection(135);
         //down
         if (!GetTileInDirection(180))
         {
             MakeWallFacing(180);
         }
-        FloorTile offset3 = GetTileInDirection(225);
+        GetTileInDirection(225);
         //left
         if (!GetTileInDirection(270))
         {
             MakeWallFacing(270);
         }
-        FloorTile offset4 = GetTileInDirection(315);
+        GetTileInDirection(315);
     }
 
     /// <summary>

@@ -174,7 +174,7 @@ public class GameControl : MonoBehaviour {
                                 //if player is a hero, tapped on a tile with no occupying hero and there is a selected model
                                 else if (!heroOnTile && selectedModelPiece != null && selectedModelPiece.modelPieceType == ModelPieceType.hero) {
 
-                                    List<FloorTile> shortestPath = ((Hero)selectedModelPiece).GetShortestPathToTile(tile);
+                                    List<FloorTile> shortestPath = selectedModelPiece.GetShortestPathToTile(tile);
 
                                     ModelPiece defenderOnTile = tile.GetDefenderOnThisTile(selectedModelPiece);
 

@@ -949,7 +949,7 @@ public class ModelPiece : MonoBehaviour {
             // The attack turns to face the enemy, then after 0.7 s turns back to local identity,
             // not to the rotation it had before.
             Quaternion localrotation = Quaternion.Euler(Vector3.zero);
-            Quaternion lookRotation = Quaternion.LookRotation(enemy.transform.position - transform.transform.position);
+            Quaternion lookRotation = Quaternion.LookRotation(enemy.transform.position - transform.position);
             LeanTween.rotate(anim.gameObject, lookRotation.eulerAngles, 0.2f).setEase(LeanTweenType.easeInOutSine);
             LeanTween.rotateLocal (anim.gameObject, localrotation.eulerAngles, 0.2f).setDelay(0.7f).setEase(LeanTweenType.easeInOutSine);
         }
@@ -985,7 +985,7 @@ public class ModelPiece : MonoBehaviour {
             // The current local rotation is saved first so it can be put back after the hurt
             // reaction.
             Quaternion remember = anim.transform.localRotation;
-            Quaternion lookRotation = Quaternion.LookRotation(enemy.transform.position - transform.transform.position);
+            Quaternion lookRotation = Quaternion.LookRotation(enemy.transform.position - transform.position);
             LeanTween.rotate(anim.gameObject, lookRotation.eulerAngles, 0.2f).setEase(LeanTweenType.easeInOutSine);
             LeanTween.rotateLocal(anim.gameObject, remember.eulerAngles, 0.2f).setDelay(0.7f).setEase(LeanTweenType.easeInOutSine);
         }
@@ -995,7 +995,7 @@ public class ModelPiece : MonoBehaviour {
         if (anim) {
             anim.SetTrigger("dodge");
             Quaternion remember = anim.transform.localRotation;
-            Quaternion lookRotation = Quaternion.LookRotation(enemy.transform.position - transform.transform.position);
+            Quaternion lookRotation = Quaternion.LookRotation(enemy.transform.position - transform.position);
             LeanTween.rotate(anim.gameObject, lookRotation.eulerAngles, 0.2f).setEase(LeanTweenType.easeInOutSine);
             LeanTween.rotateLocal(anim.gameObject, remember.eulerAngles, 0.2f).setDelay(0.7f).setEase(LeanTweenType.easeInOutSine);
         }

@@ -32,7 +32,7 @@ public class Room : MonoBehaviour
             {
                 // Doors on this room's tiles are moved under each tile's parent.
                 if (mp is AutoOpeningDoor)
-                    ((AutoOpeningDoor)mp).transform.parent = ft.transform.parent;
+                    mp.transform.parent = ft.transform.parent;
             }
         }
     }

@@ -31,7 +31,7 @@ public class SkeletonArcher : EnemyMinion
 		else if (hits == 2)
 		{
 			Debug.Log("Boned");
-			GameObject pileOfBonesGO = Instantiate(pileOfBonesPrefab, transform.parent) as GameObject;
+			GameObject pileOfBonesGO = Instantiate(pileOfBonesPrefab, transform.parent);
 			pileOfBonesGO.transform.localPosition = transform.localPosition;
 			pileOfBonesGO.transform.rotation = transform.rotation;
 

@@ -164,7 +164,7 @@ public class Spell : MonoBehaviour
 
             if (effectPrefab)
             {
-                GameObject magicGO = Instantiate(effectPrefab, tile.transform) as GameObject;
+                GameObject magicGO = Instantiate(effectPrefab, tile.transform);
                 Destroy(magicGO, 5f);
             }
 

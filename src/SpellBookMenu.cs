@@ -38,7 +38,7 @@ public class SpellBookMenu : MonoBehaviour
 
         foreach (Spell spell in spellList)
         {
-            GameObject spellPanelGO = Instantiate(spellPanelPrefab, contentRect.transform) as GameObject;
+            GameObject spellPanelGO = Instantiate(spellPanelPrefab, contentRect.transform);
             SpellPanel spellPanel = spellPanelGO.GetComponent<SpellPanel>();
             spellPanel.DrawSpell(spell);
         }

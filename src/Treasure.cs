@@ -52,7 +52,7 @@ public class Treasure : MonoBehaviour
 			{
 				if (tile.HasNoHeroOrEnemy())
 				{
-					GameObject wanderingMonsterGO = GameObject.Instantiate(gc.currentMap.wanderingMonster, hero.transform.parent) as GameObject;
+					GameObject wanderingMonsterGO = GameObject.Instantiate(gc.currentMap.wanderingMonster, hero.transform.parent);
 					wanderingMonsterGO.transform.position = tile.transform.position;
 					wanderingMonsterGO.transform.rotation = Quaternion.LookRotation(hero.transform.position - wanderingMonsterGO.transform.position, Vector3.up);
 					var wanderingMonster = wanderingMonsterGO.GetComponent<EnemyMinion>();
@@ -73,7 +73,7 @@ public class Treasure : MonoBehaviour
 				{
 					if (tile.HasNoHeroOrEnemy())
 					{
-						GameObject wanderingMonsterGO = GameObject.Instantiate(gc.currentMap.wanderingMonster, hero.transform.parent) as GameObject;
+						GameObject wanderingMonsterGO = GameObject.Instantiate(gc.currentMap.wanderingMonster, hero.transform.parent);
 						wanderingMonsterGO.transform.position = tile.transform.position;
 						wanderingMonsterGO.transform.rotation = tile.transform.rotation;
 						var wanderingMonster = wanderingMonsterGO.GetComponent<EnemyMinion>();
@@ -107,7 +107,7 @@ public class Treasure : MonoBehaviour
 		else if (treasureType == TreasureType.Trap)
 		{
 			// The trap is placed on the hero's first occupied tile and sprung straight away.
-			GameObject trapGO = GameObject.Instantiate(gc.currentMap.trapPrefab, hero.transform.parent) as GameObject;
+			GameObject trapGO = GameObject.Instantiate(gc.currentMap.trapPrefab, hero.transform.parent);
 			trapGO.transform.position = hero.currentTiles[0].transform.position;
 			var trap = trapGO.GetComponent<Trap>();
 			trap.SpawnModelSetup();
